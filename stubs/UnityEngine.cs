@@ -71,7 +71,6 @@ namespace UnityEngine
         {
             T component = new T();
             component.gameObject = this;
-            component.name = name;
             Components.Add(component);
             Live.Add(component);
             PlayerLoop.Invoke(component, "Awake");
