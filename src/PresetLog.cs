@@ -355,7 +355,7 @@ public sealed class PresetLog
 
         // This exact string, with the newline appended below, is remembered so
         // RemoveCurrentLogMessage can cut just this line and leave the game's own lines in place.
-        currentDisplayedColoredText = $"<color=#00FF00>{message}</color>";
+        currentDisplayedColoredText = $"<color={LogColor}>{message}</color>";
 
         playerLog.text.text += $"{currentDisplayedColoredText}\n";
 
