@@ -36,20 +36,12 @@ public sealed class PresetLog
 
     public void ShowSaved(int slot)
     {
-        string slotText = GetDisplaySlot(slot);
-
-        string message = GetLocalizedSavedMessage(slotText);
-
-        ShowNativeGameLog(message);
+        ShowNativeGameLog(GetLocalizedSavedMessage(GetDisplaySlot(slot)));
     }
 
     public void ShowLoaded(int slot)
     {
-        string slotText = GetDisplaySlot(slot);
-
-        string message = GetLocalizedLoadedMessage(slotText);
-
-        ShowNativeGameLog(message);
+        ShowNativeGameLog(GetLocalizedLoadedMessage(GetDisplaySlot(slot)));
     }
 
     private void CreateAudioSource()
